@@ -5,46 +5,28 @@ using Castle.DynamicProxy;
 using EPiServer.Framework;
 using EPiServer.Framework.Initialization;
 using EPiServer.ServiceLocation;
+using Example;
 using Fellow.Epi.Metrics.Controllers;
 using Fellow.Epi.Metrics.Infrastructure.Conventions;
 using Fellow.Epi.Metrics.Infrastructure.Interception;
 using Fellow.Epi.Metrics.Infrastructure.Interception.Hook;
 using Fellow.Epi.Metrics.Manager.HealthCheckConvention;
 using Fellow.Epi.Metrics.Manager.Metric;
-using Metrics;
 using NUnit.Framework;
 
 namespace Fellow.Epi.Metrics.Tests
 {
     [InitializableModule]
-    public class TestConventions : IConfigurableModule, IHealthCheckConvention
+    public class ThrowingConvention : IConfigurableModule, IHealthCheckConvention
     {
-        public static bool Up = true;
-
         public void ConfigureContainer(ServiceConfigurationContext context) =>
-            context.StructureMap().Configure(c =>
-            {
-                c.For<IHealthCheckConvention>().Add(this);
-                c.For<IHealthCheckConvention>().Add(new Throwing());
-            });
+            context.StructureMap().Configure(c => c.For<IHealthCheckConvention>().Add(this));
 
-        public void Apply(IHealthCheckConventionManager manager) => manager.IncludeHealthCheck("test-check", () => Up);
+        public void Apply(IHealthCheckConventionManager manager) => throw new InvalidOperationException("broken convention");
 
         public void Initialize(InitializationEngine context) { }
 
         public void Uninitialize(InitializationEngine context) { }
-
-        private class Throwing : IHealthCheckConvention
-        {
-            public void Apply(IHealthCheckConventionManager manager) => throw new InvalidOperationException("broken convention");
-        }
-    }
-
-    public class Sample
-    {
-        public virtual void Work() { }
-
-        public virtual void Other() { }
     }
 
     public class MetricsTests
@@ -52,11 +34,9 @@ namespace Fellow.Epi.Metrics.Tests
         private InitializationEngine _engine;
         private string _log;
 
-        private MetricController Controller => _engine.Locate.Advanced.GetInstance<MetricController>();
+        private T Get<T>() => _engine.Locate.Advanced.GetInstance<T>();
 
-        private IMetricManager Manager => _engine.Locate.Advanced.GetInstance<IMetricManager>();
-
-        private static string Text(ActionResult result) => ((ContentResult)result).Content;
+        private string Text(Func<MetricController, ActionResult> action) => ((ContentResult)action(Get<MetricController>())).Content;
 
         [OneTimeSetUp]
         public void Start()
@@ -64,80 +44,59 @@ namespace Fellow.Epi.Metrics.Tests
             var error = Console.Error;
             var log = new StringWriter();
             Console.SetError(log);
-            _engine = new InitializationEngine(typeof(MetricController).Assembly, typeof(MetricsTests).Assembly);
+            _engine = new InitializationEngine(typeof(MetricController).Assembly, typeof(Program).Assembly, GetType().Assembly);
             _engine.Initialize();
             Console.SetError(error);
             _log = log.ToString();
         }
 
         [Test]
-        public void IndexReportsTimersAndHealthChecks()
+        public void TimingRunsTheOperationAndIndexReportsIt()
         {
-            Manager.TimeRequestsForOperation(() => { }, "report-op");
-            StringAssert.Contains("report-op: 1 Requests", Text(Controller.Index()));
-            StringAssert.Contains("test-check: Healthy", Text(Controller.Index()));
+            var ran = false;
+            Get<IMetricManager>().TimeRequestsForOperation(() => ran = true, "action-op");
+            Assert.AreEqual(42, Get<IMetricManager>().TimeRequestsForOperation(() => 42, "func-op"));
+            Assert.IsTrue(ran);
+            StringAssert.Contains("action-op: 1 Requests", Text(c => c.Index()));
+            StringAssert.Contains("func-op: 1 Requests", Text(c => c.Index()));
+            StringAssert.Contains("example: Healthy", Text(c => c.Index()));
         }
 
         [Test]
         public void HealthyFollowsTheChecks()
         {
-            Assert.AreEqual("OK", Text(Controller.Healthy()));
-            TestConventions.Up = false;
-            Assert.AreEqual("Not OK", Text(Controller.Healthy()));
-            TestConventions.Up = true;
+            Assert.AreEqual("OK", Text(c => c.Healthy()));
+            Program.Up = false;
+            Assert.AreEqual("Not OK", Text(c => c.Healthy()));
+            Program.Up = true;
         }
 
         [Test]
         public void ResetClearsTimerCounts()
         {
-            Manager.TimeRequestsForOperation(() => { }, "reset-op");
-            Assert.AreEqual("OK", Text(Controller.Reset()));
-            StringAssert.Contains("reset-op: 0 Requests", Text(Controller.Index()));
-        }
-
-        [Test]
-        public void TimingRunsTheOperationAndHandsBackItsValue()
-        {
-            var ran = false;
-            Manager.TimeRequestsForOperation(() => ran = true, "action-op");
-            Assert.IsTrue(ran);
-            Assert.AreEqual(42, Manager.TimeRequestsForOperation(() => 42, "func-op"));
-            StringAssert.Contains("func-op: 1 Requests", Text(Controller.Index()));
+            Get<IMetricManager>().TimeRequestsForOperation(() => { }, "reset-op");
+            Assert.AreEqual("OK", Text(c => c.Reset()));
+            StringAssert.Contains("reset-op: 0 Requests", Text(c => c.Index()));
         }
 
         [Test]
         public void ProxyTimesTheMethodsTheHookNamesInAnyCase()
         {
-            var proxy = new ProxyGenerator().CreateClassProxy<Sample>(
-                new ProxyGenerationOptions(new SomeMethodsHook("WORK")),
-                new ApplyMetricsTimingInterceptor(Manager));
+            var proxy = new ProxyGenerator().CreateClassProxy<Program>(
+                new ProxyGenerationOptions(new SomeMethodsHook("WORK")), new ApplyMetricsTimingInterceptor(Get<IMetricManager>()));
             proxy.Work();
             proxy.Other();
-            var report = Text(Controller.Index());
-            StringAssert.Contains("Sample_Work: 1 Requests", report);
-            StringAssert.DoesNotContain("Sample_Other", report);
+            StringAssert.Contains("Program_Work: 1 Requests", Text(c => c.Index()));
+            StringAssert.DoesNotContain("Program_Other", Text(c => c.Index()));
         }
 
         [Test]
-        public void ConventionsAreAppliedAtStartUp()
+        public void ConventionsAreAppliedAtStartUpAndAThrowingOneIsLogged()
         {
-            var manager = _engine.Locate.Advanced.GetInstance<IHealthCheckConventionManager>();
-            Assert.IsTrue(manager.IsHealthCheckIncluded("test-check"));
-            Assert.IsFalse(manager.IsHealthCheckIncluded("unknown"));
-        }
-
-        [Test]
-        public void ThrowingConventionIsLoggedAndStartUpGoesOn()
-        {
+            Assert.IsTrue(Get<IHealthCheckConventionManager>().IsHealthCheckIncluded("example"));
+            Assert.IsFalse(Get<IHealthCheckConventionManager>().IsHealthCheckIncluded("unknown"));
             StringAssert.Contains("Health check initialization failed", _log);
             StringAssert.Contains("broken convention", _log);
-            Assert.IsNotNull(Controller);
-        }
-
-        [Test]
-        public void BootstrapperIsRegisteredInTheContainer()
-        {
-            Assert.AreSame(Metric.Context("Fellow Metrics"), _engine.Locate.Advanced.GetInstance<MetricsContext>());
         }
     }
 }

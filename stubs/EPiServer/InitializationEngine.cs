@@ -10,10 +10,8 @@ using StructureMap;
 
 namespace EPiServer.Framework
 {
-    [AttributeUsage(AttributeTargets.Class)]
     public class InitializableModuleAttribute : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Class)]
     public class ModuleDependencyAttribute : Attribute
     {
         public ModuleDependencyAttribute(params Type[] dependencies) { Dependencies = dependencies; }

@@ -31,28 +31,21 @@ namespace Metrics
 
         public MetricsContext Advanced => this;
 
-        public MetricsData CurrentMetricsData => new MetricsData(_timers.ToDictionary(t => t.Key, t => t.Value.Durations));
+        public MetricsData CurrentMetricsData => new MetricsData { Timers = new Dictionary<string, Timer>(_timers) };
 
-        public Timer Timer(string name, Unit unit) => _timers.GetOrAdd(name, _ => new Timer(unit));
+        public Timer Timer(string name, Unit unit) => _timers.GetOrAdd(name, _ => new Timer { Unit = unit });
 
         public void ResetMetricsValues()
         {
             foreach (var timer in _timers.Values)
-                timer.Reset();
+                lock (timer.Durations) timer.Durations.Clear();
         }
     }
 
     public class Timer
     {
-        private readonly List<TimeSpan> _durations = new List<TimeSpan>();
-
-        public Timer(Unit unit) { Unit = unit; }
-
-        public Unit Unit { get; }
-
-        internal (Unit, TimeSpan[]) Durations { get { lock (this) return (Unit, _durations.ToArray()); } }
-
-        internal void Reset() { lock (this) _durations.Clear(); }
+        public Unit Unit;
+        public readonly List<TimeSpan> Durations = new List<TimeSpan>();
 
         public void Time(Action action) => Time(() => { action(); return 0; });
 
@@ -60,14 +53,53 @@ namespace Metrics
         {
             var watch = Stopwatch.StartNew();
             try { return action(); }
-            finally { lock (this) _durations.Add(watch.Elapsed); }
+            finally { lock (Durations) Durations.Add(watch.Elapsed); }
         }
     }
 
     public class MetricsData
     {
-        public MetricsData(IDictionary<string, (Unit Unit, TimeSpan[] Durations)> timers) { Timers = timers; }
+        public IDictionary<string, Timer> Timers;
+    }
 
-        public IDictionary<string, (Unit Unit, TimeSpan[] Durations)> Timers { get; }
+    public static class HealthChecks
+    {
+        private static readonly ConcurrentDictionary<string, Func<HealthCheckResult>> Checks = new ConcurrentDictionary<string, Func<HealthCheckResult>>();
+
+        public static void RegisterHealthCheck(string name, Func<HealthCheckResult> check) => Checks[name] = check;
+
+        public static HealthStatus GetStatus() => new HealthStatus { Results = Checks.ToDictionary(c => c.Key, c => c.Value()) };
+    }
+
+    public class HealthCheckResult
+    {
+        public bool IsHealthy;
+
+        public static HealthCheckResult Healthy() => new HealthCheckResult { IsHealthy = true };
+
+        public static HealthCheckResult Unhealthy() => new HealthCheckResult();
+    }
+
+    public class HealthStatus
+    {
+        public IDictionary<string, HealthCheckResult> Results;
+
+        public bool IsHealthy => Results.Values.All(r => r.IsHealthy);
+    }
+}
+
+namespace Metrics.Reporters
+{
+    public static class StringReport
+    {
+        public static string RenderMetrics(MetricsData data, Func<HealthStatus> healthStatus)
+        {
+            var report = "";
+            foreach (var timer in data.Timers)
+                lock (timer.Value.Durations) report += $"{timer.Key}: {timer.Value.Durations.Count} {timer.Value.Unit}, total {timer.Value.Durations.Sum(d => d.TotalMilliseconds):0.###} ms\n";
+            foreach (var check in healthStatus().Results)
+                report += $"{check.Key}: {(check.Value.IsHealthy ? "Healthy" : "Unhealthy")}\n";
+            return report;
+        }
     }
 }
