@@ -1,6 +1,5 @@
 // Does the host's part: starts the add-on and runs each of its jobs. "down" as argument makes its health check fail.
 using System;
-using System.Threading;
 using System.Web.Mvc;
 using Castle.DynamicProxy;
 using EPiServer.Framework;
@@ -29,7 +28,7 @@ namespace Example
 
         public void Uninitialize(InitializationEngine context) { }
 
-        public virtual void Work() => Thread.Sleep(5);
+        public virtual void Work() { }
 
         public virtual void Other() { }
 
@@ -39,7 +38,7 @@ namespace Example
             var engine = new InitializationEngine(typeof(MetricController).Assembly, typeof(Program).Assembly);
             engine.Initialize();
             var metrics = engine.Locate.Advanced.GetInstance<IMetricManager>();
-            metrics.TimeRequestsForOperation(() => Thread.Sleep(10), "sleep");
+            metrics.TimeRequestsForOperation(() => Console.WriteLine("action ran"), "action");
             Console.WriteLine("answer: " + metrics.TimeRequestsForOperation(() => 6 * 7, "answer"));
             var proxy = new ProxyGenerator().CreateClassProxy<Program>(
                 new ProxyGenerationOptions(new SomeMethodsHook("WORK")), new ApplyMetricsTimingInterceptor(metrics));
@@ -48,7 +47,6 @@ namespace Example
             var controller = engine.Locate.Advanced.GetInstance<MetricController>();
             foreach (var result in new[] { controller.Index(), controller.Healthy(), controller.Reset(), controller.Index() })
                 Console.WriteLine(((ContentResult)result).Content);
-            engine.Uninitialize();
         }
     }
 }

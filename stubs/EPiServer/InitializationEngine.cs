@@ -66,15 +66,9 @@ namespace EPiServer.Framework.Initialization
             var context = new ServiceConfigurationContext();
             foreach (var module in _modules.OfType<IConfigurableModule>())
                 module.ConfigureContainer(context);
-            Locate = new ServiceLocator(context.Container);
+            Locate = new ServiceLocator { Container = context.Container };
             foreach (var module in _modules)
                 module.Initialize(this);
-        }
-
-        public void Uninitialize()
-        {
-            foreach (var module in Enumerable.Reverse(_modules))
-                module.Uninitialize(this);
         }
     }
 }
@@ -97,15 +91,13 @@ namespace EPiServer.ServiceLocation
 
     public class ServiceLocator
     {
-        private readonly IContainer _container;
-
-        public ServiceLocator(IContainer container) { _container = container; }
+        internal IContainer Container;
 
         public ServiceLocator Advanced => this;
 
-        public T GetInstance<T>() => _container.GetInstance<T>();
+        public T GetInstance<T>() => Container.GetInstance<T>();
 
-        public IEnumerable<T> GetAllInstances<T>() => _container.GetAllInstances<T>();
+        public IEnumerable<T> GetAllInstances<T>() => Container.GetAllInstances<T>();
     }
 }
 
@@ -113,15 +105,13 @@ namespace EPiServer.Logging.Compatibility
 {
     public static class LogManager
     {
-        public static Logger GetLogger(Type type) => new Logger(type);
+        public static Logger GetLogger(Type type) => new Logger { Type = type };
     }
 
     public class Logger
     {
-        private readonly Type _type;
+        internal Type Type;
 
-        public Logger(Type type) { _type = type; }
-
-        public void Error(object message, Exception exception) => Console.Error.WriteLine($"ERROR {_type.FullName}: {message}\n{exception}");
+        public void Error(object message, Exception exception) => Console.Error.WriteLine($"ERROR {Type.FullName}: {message}\n{exception}");
     }
 }
