@@ -67,8 +67,8 @@ namespace Fellow.Epi.Metrics.Tests
         {
             Assert.AreEqual("OK", Text(c => c.Healthy()));
             Program.Up = false;
-            Assert.AreEqual("Not OK", Text(c => c.Healthy()));
-            Program.Up = true;
+            try { Assert.AreEqual("Not OK", Text(c => c.Healthy())); }
+            finally { Program.Up = true; }
         }
 
         [Test]
